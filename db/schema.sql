@@ -1,0 +1,8 @@
+CREATE DATABASE IF NOT EXISTS pos CHARACTER SET utf8mb4;
+CREATE USER IF NOT EXISTS 'pos'@'localhost' IDENTIFIED BY 'pos';
+GRANT ALL ON pos.* TO 'pos'@'localhost';
+CREATE TABLE IF NOT EXISTS pos.staffs (
+    StaffID INT PRIMARY KEY,
+    StaffFirstName VARCHAR(100) NOT NULL,
+    StaffLastName VARCHAR(100) NOT NULL
+);
