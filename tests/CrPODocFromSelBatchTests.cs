@@ -67,9 +67,10 @@ public class CrPODocFromSelBatchTests {
 
     [Fact]
     public async Task AmountsFollowThePurchaseAndTheRequestDocument() {
+        string[] amounts = { "TotalPrice", "DiffAmount", "NewRequestAmount" };
         XElement[] rows = Rows(await Print(Batch(), ""));
-        Assert.Equal(new[] { "307.5", "3", "3" }, new[] { "TotalPrice", "DiffAmount", "NewRequestAmount" }.Select(c => (string)rows[0].Element(c)));
-        Assert.Equal(new[] { "150", "-3", "0" }, new[] { "TotalPrice", "DiffAmount", "NewRequestAmount" }.Select(c => (string)rows[1].Element(c)));
+        Assert.Equal(new[] { "307.5", "3", "3" }, amounts.Select(c => (string)rows[0].Element(c)));
+        Assert.Equal(new[] { "150", "-3", "0" }, amounts.Select(c => (string)rows[1].Element(c)));
 
         XDocument batch = Batch();
         batch.Root.Add(new XElement("RequestDocumentData", new XElement("DocDetailList", new XElement("DocDetail_Data", new XElement("Amount", 7)))));
