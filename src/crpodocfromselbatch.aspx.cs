@@ -14,6 +14,7 @@ public class Inventory_Report_CrPODocFromSelBatch : System.Web.UI.Page, System.W
 
     POSMySQL.POSControl.CDBUtil dbUtil = new POSMySQL.POSControl.CDBUtil();
     MySqlConnection conn = new MySqlConnection();
+    CrystalDecisions.CrystalReports.Engine.ReportDocument cryRpt = new CrystalDecisions.CrystalReports.Engine.ReportDocument();
 
     PODocumentFromSelectBatch_Data poDocFromSelBatch_Data;
     System.Data.DataTable dtPODocFromSelBatchDetail;
@@ -148,14 +149,14 @@ public class Inventory_Report_CrPODocFromSelBatch : System.Web.UI.Page, System.W
             if (printMode != "" && printMode == "buy") {
                 GendItemData();
             } else {
-                numPage = Convert.ToDecimal(Math.Round(Convert.ToDecimal(poDocFromSelBatch_Data.InventoryListInBatch.Count / 5), 4));
-                for (int i = 0; i <= numPage; i++) {
+                numPage = Convert.ToDecimal(Math.Round(Convert.ToDecimal(poDocFromSelBatch_Data.InventoryListInBatch.Count / 5m), 4));
+                for (int i = 0; i < numPage; i++) {
                     if (i > 0) {
-                        startColumn = ((poDocFromSelBatch_Data.InventoryListInBatch.Count - 1) * (i + 1)) - (poDocFromSelBatch_Data.InventoryListInBatch.Count - 1);
-                        startColumn = startColumn - 1;
+                        startColumn = i * 5;
+                        stopColumn = Math.Min(startColumn + 4, poDocFromSelBatch_Data.InventoryListInBatch.Count - 1);
                     } else {
                         startColumn = 0;
-                        stopColumn = (poDocFromSelBatch_Data.InventoryListInBatch.Count - 1);
+                        stopColumn = Math.Min(4, poDocFromSelBatch_Data.InventoryListInBatch.Count - 1);
                     }
 
                     invGroup = i;
@@ -179,7 +180,6 @@ public class Inventory_Report_CrPODocFromSelBatch : System.Web.UI.Page, System.W
 
         this.GeneratePODocDataForCrytalReport();
 
-        CrystalDecisions.CrystalReports.Engine.ReportDocument cryRpt = new CrystalDecisions.CrystalReports.Engine.ReportDocument();
         cryRpt.Load(reportPath);
 
 
@@ -228,7 +228,7 @@ public class Inventory_Report_CrPODocFromSelBatch : System.Web.UI.Page, System.W
             drpodf["NewRequestAmount"] = String.Format("{0:#,#0.##}", newRequestAmountTemp);
 
 
-            int subIndexColums = 0;
+            int subIndexColums = -1;
             for (int j = startColumn; j <= stopColumn; j++) {
 
                 if (j != stopColumn) {
@@ -242,37 +242,30 @@ public class Inventory_Report_CrPODocFromSelBatch : System.Web.UI.Page, System.W
                         }
                     }
 
-                    try {
-                        decimal tempnumberrr = 0;
+                    decimal tempnumberrr = 0;
 
-                        if (poDocFromSelBatch_Data.MaterialInMatrixList[i].MaterialInInventoryList.Count > 0) {
+                    if (poDocFromSelBatch_Data.MaterialInMatrixList[i].MaterialInInventoryList.Count > 0) {
 
-                            tempnumberrr = poDocFromSelBatch_Data.MaterialInMatrixList[i].MaterialInInventoryList[j].DisplayAmount;
-                        }
-                        drpodf["Head" + subIndexColums] = poDocFromSelBatch_Data.InventoryListInBatch[j].InventoryName;
-                        drpodf["DataColumn" + subIndexColums] = String.Format("{0:#,#0.##}", tempnumberrr);
-
-                    } catch {
+                        tempnumberrr = poDocFromSelBatch_Data.MaterialInMatrixList[i].MaterialInInventoryList[j].DisplayAmount;
                     }
+                    drpodf["Head" + subIndexColums] = poDocFromSelBatch_Data.InventoryListInBatch[j].InventoryName;
+                    drpodf["DataColumn" + subIndexColums] = String.Format("{0:#,#0.##}", tempnumberrr);
                 }
                 // stopColumn
                 else if (j == stopColumn) {
-                    try {
-                        subIndexColums = subIndexColums + 1;
+                    subIndexColums = subIndexColums + 1;
 
-                        decimal tempnumberrr = 0;
+                    decimal tempnumberrr = 0;
 
-                        if (poDocFromSelBatch_Data.MaterialInMatrixList[i].MaterialInInventoryList.Count > 0) {
+                    if (poDocFromSelBatch_Data.MaterialInMatrixList[i].MaterialInInventoryList.Count > 0) {
 
-                            tempnumberrr = poDocFromSelBatch_Data.MaterialInMatrixList[i].MaterialInInventoryList[j].DisplayAmount;
-                        }
-
-
-
-                        drpodf["Head" + subIndexColums] = poDocFromSelBatch_Data.InventoryListInBatch[j].InventoryName;
-                        drpodf["DataColumn" + subIndexColums] = String.Format("{0:#,#0.##}", tempnumberrr);
-                    } catch {
+                        tempnumberrr = poDocFromSelBatch_Data.MaterialInMatrixList[i].MaterialInInventoryList[j].DisplayAmount;
                     }
+
+
+
+                    drpodf["Head" + subIndexColums] = poDocFromSelBatch_Data.InventoryListInBatch[j].InventoryName;
+                    drpodf["DataColumn" + subIndexColums] = String.Format("{0:#,#0.##}", tempnumberrr);
                 }
             }
 
@@ -285,5 +278,7 @@ public class Inventory_Report_CrPODocFromSelBatch : System.Web.UI.Page, System.W
     }
     protected void Page_Unload() {
         this.conn.Close();
+        this.cryRpt.Close();
+        this.cryRpt.Dispose();
     }
 }

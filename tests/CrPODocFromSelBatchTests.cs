@@ -15,10 +15,22 @@ public class CrPODocFromSelBatchTests {
         return XDocument.Load(Path.Combine(AppContext.BaseDirectory, "batch.xml"));
     }
 
-    static async Task<XElement> Print(XDocument batch, string printMode) {
+    static XDocument Batch(int inventories) {
+        XDocument batch = Batch();
+        batch.Root.Element("InventoryListInBatch").ReplaceNodes(Enumerable.Range(1, inventories).Select(k => new XElement("Inventory_Data", new XElement("InventoryName", "สาขา " + k))));
+        foreach (XElement list in batch.Descendants("MaterialInInventoryList")) {
+            list.ReplaceNodes(Enumerable.Range(1, inventories).Select(k => new XElement("MaterialInInventory_Data", new XElement("DisplayAmount", k))));
+        }
+        return batch;
+    }
+
+    static Task<HttpResponseMessage> Post(XDocument batch, string printMode) {
         HttpClient client = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() });
-        HttpResponseMessage response = await client.PostAsync(Site + "selbatch.aspx?printMode=" + printMode, new StringContent(batch.ToString()));
-        return XElement.Parse(await response.Content.ReadAsStringAsync());
+        return client.PostAsync(Site + "selbatch.aspx?printMode=" + printMode, new StringContent(batch.ToString()));
+    }
+
+    static async Task<XElement> Print(XDocument batch, string printMode) {
+        return XElement.Parse(await (await Post(batch, printMode)).Content.ReadAsStringAsync());
     }
 
     static XElement[] Rows(XElement report) {
@@ -48,6 +60,27 @@ public class CrPODocFromSelBatchTests {
         Assert.Equal(new[] { "2", "0", "1", "1", "0" }, Values(rows[1], "DataColumn", 5));
         Assert.Equal(new[] { "สาขา 6", "สาขา 7", null }, Values(rows[2], "Head", 3));
         Assert.Equal(new[] { "2", "3", null }, Values(rows[2], "DataColumn", 3));
+    }
+
+    [Theory]
+    [InlineData(10)]
+    [InlineData(11)]
+    public async Task EachInventoryIsPrintedOnceInItsGroupOfFive(int inventories) {
+        XElement[] rows = Rows(await Print(Batch(inventories), "")).Where(r => (string)r.Element("MaterialCode") == "V001").ToArray();
+        Assert.Equal((inventories + 4) / 5, rows.Length);
+        for (int group = 0; group < rows.Length; group++) {
+            int[] columns = Enumerable.Range(group * 5 + 1, 5).Select(k => k <= inventories ? k : 0).ToArray();
+            Assert.Equal(group.ToString(), (string)rows[group].Element("BatchGroup"));
+            Assert.Equal(columns.Select(k => k > 0 ? "สาขา " + k : null), Values(rows[group], "Head", 5));
+            Assert.Equal(columns.Select(k => k > 0 ? k.ToString() : null), Values(rows[group], "DataColumn", 5));
+        }
+    }
+
+    [Fact]
+    public async Task AMaterialMissingAnInventoryFailsInsteadOfPrintingABlankColumn() {
+        XDocument batch = Batch();
+        batch.Descendants("MaterialInInventory_Data").First().Remove();
+        Assert.Equal(HttpStatusCode.InternalServerError, (await Post(batch, "")).StatusCode);
     }
 
     [Fact]

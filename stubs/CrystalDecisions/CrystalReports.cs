@@ -29,6 +29,15 @@ namespace CrystalDecisions.CrystalReports.Engine {
             dataSet.WriteXml(response.Output);
             response.End();
         }
+
+        public void Close() {
+            layoutName = null;
+            dataSet = null;
+        }
+
+        public void Dispose() {
+            Close();
+        }
     }
 }
 
