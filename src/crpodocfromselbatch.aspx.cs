@@ -151,13 +151,8 @@ public class Inventory_Report_CrPODocFromSelBatch : System.Web.UI.Page, System.W
             } else {
                 numPage = Convert.ToDecimal(Math.Round(Convert.ToDecimal(poDocFromSelBatch_Data.InventoryListInBatch.Count / 5m), 4));
                 for (int i = 0; i < numPage; i++) {
-                    if (i > 0) {
-                        startColumn = i * 5;
-                        stopColumn = Math.Min(startColumn + 4, poDocFromSelBatch_Data.InventoryListInBatch.Count - 1);
-                    } else {
-                        startColumn = 0;
-                        stopColumn = Math.Min(4, poDocFromSelBatch_Data.InventoryListInBatch.Count - 1);
-                    }
+                    startColumn = i * 5;
+                    stopColumn = Math.Min(startColumn + 4, poDocFromSelBatch_Data.InventoryListInBatch.Count - 1);
 
                     invGroup = i;
                     GendItemData();
