@@ -3,7 +3,6 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 
-// package
 using MySql.Data.MySqlClient;
 using InventoryStockCount;
 using POSInventoryPOROModule;
@@ -108,7 +107,6 @@ public class Inventory_Report_CrPODocFromSelBatch : System.Web.UI.Page, System.W
     public void GeneratePODocDataForCrytalReport() {
 
 
-        poDocFromSelBatch_Data = new PODocumentFromSelectBatch_Data();
         poDocFromSelBatch_Data = (PODocumentFromSelectBatch_Data)Session["PoDocFromSelBatch_Data"];
 
         //********** dtDocHeader ******
@@ -146,10 +144,10 @@ public class Inventory_Report_CrPODocFromSelBatch : System.Web.UI.Page, System.W
 
         if (poDocFromSelBatch_Data.MaterialInMatrixList.Count > 0) {
 
-            if (printMode != "" && printMode == "buy") {
+            if (printMode == "buy") {
                 GendItemData();
             } else {
-                numPage = Convert.ToDecimal(Math.Round(Convert.ToDecimal(poDocFromSelBatch_Data.InventoryListInBatch.Count / 5m), 4));
+                numPage = poDocFromSelBatch_Data.InventoryListInBatch.Count / 5m;
                 for (int i = 0; i < numPage; i++) {
                     startColumn = i * 5;
                     stopColumn = Math.Min(startColumn + 4, poDocFromSelBatch_Data.InventoryListInBatch.Count - 1);
@@ -168,7 +166,7 @@ public class Inventory_Report_CrPODocFromSelBatch : System.Web.UI.Page, System.W
 
 
         String reportPath = Server.MapPath("CrPODocFromSelBatch.rpt");
-        if (printMode != null && printMode == "buy") {
+        if (printMode == "buy") {
             reportPath = Server.MapPath("CrVegetablesBuying.rpt");
         }
 
@@ -201,9 +199,8 @@ public class Inventory_Report_CrPODocFromSelBatch : System.Web.UI.Page, System.W
             drpodf["MaterialName"] = poDocFromSelBatch_Data.MaterialInMatrixList[i].MaterialData.MaterialName;
             drpodf["MaterialUnit"] = poDocFromSelBatch_Data.MaterialInMatrixList[i].MaterialData.UnitLargeName;
 
-            decimal tempTotolPrice = 0;
-            tempTotolPrice = poDocFromSelBatch_Data.PODocumentData.DocDetailList[i].Amount * poDocFromSelBatch_Data.PODocumentData.DocDetailList[i].PricePerUnit;
-            drpodf["TotalPrice"] = String.Format("{0:#,#0.##}", tempTotolPrice);
+            decimal totalPrice = poDocFromSelBatch_Data.PODocumentData.DocDetailList[i].Amount * poDocFromSelBatch_Data.PODocumentData.DocDetailList[i].PricePerUnit;
+            drpodf["TotalPrice"] = String.Format("{0:#,#0.##}", totalPrice);
             numberTemp = poDocFromSelBatch_Data.PODocumentData.DocDetailList[i].Amount - poDocFromSelBatch_Data.MaterialInMatrixList[i].TotalDisplayAmount;
             if (numberTemp > 0) {
                 newRequestAmountTemp = numberTemp;
@@ -247,7 +244,7 @@ public class Inventory_Report_CrPODocFromSelBatch : System.Web.UI.Page, System.W
                     drpodf["DataColumn" + subIndexColums] = String.Format("{0:#,#0.##}", tempnumberrr);
                 }
                 // stopColumn
-                else if (j == stopColumn) {
+                else {
                     subIndexColums = subIndexColums + 1;
 
                     decimal tempnumberrr = 0;
