@@ -111,11 +111,11 @@ public class Inventory_Report_CrPODocFromSelBatch : System.Web.UI.Page, System.W
 
         //********** dtDocHeader ******
 
-        System.Data.DataRow drD2 = dtDocHeader.NewRow();
-        drD2["DocumentTypeName"] = "ใบสรุปสั่งซื้อ";
-        drD2["DocumentNumber"] = poDocFromSelBatch_Data.POBatchData.BatchNumber;
+        System.Data.DataRow drHeader = dtDocHeader.NewRow();
+        drHeader["DocumentTypeName"] = "ใบสรุปสั่งซื้อ";
+        drHeader["DocumentNumber"] = poDocFromSelBatch_Data.POBatchData.BatchNumber;
 
-        drD2["DocumentDate"] = poDocFromSelBatch_Data.POBatchData.BatchDate.ToString("d' 'MMMM' 'yyyy");
+        drHeader["DocumentDate"] = poDocFromSelBatch_Data.POBatchData.BatchDate.ToString("d' 'MMMM' 'yyyy");
 
 
 
@@ -123,21 +123,21 @@ public class Inventory_Report_CrPODocFromSelBatch : System.Web.UI.Page, System.W
         insertStaff.StaffsInfo(dbUtil, conn, poDocFromSelBatch_Data.PODocumentData.InsertStaffID);
 
 
-        drD2["InsertBy"] = insertStaff.StaffFirstName + " " + insertStaff.StaffLastName;
+        drHeader["InsertBy"] = insertStaff.StaffFirstName + " " + insertStaff.StaffLastName;
 
         Staffs staffUpdate = new Staffs();
         staffUpdate.StaffsInfo(dbUtil, conn, poDocFromSelBatch_Data.PODocumentData.UpdateStaffID);
-        drD2["UpdateBy"] = staffUpdate.StaffFirstName + " " + staffUpdate.StaffLastName;
+        drHeader["UpdateBy"] = staffUpdate.StaffFirstName + " " + staffUpdate.StaffLastName;
 
         Staffs approveStaff = new Staffs();
         approveStaff.StaffsInfo(dbUtil, conn, poDocFromSelBatch_Data.PODocumentData.ApproveDocStaffID);
-        drD2["ApproveBy"] = approveStaff.StaffFirstName + " " + approveStaff.StaffLastName;
+        drHeader["ApproveBy"] = approveStaff.StaffFirstName + " " + approveStaff.StaffLastName;
 
         Staffs cancelStaff = new Staffs();
         cancelStaff.StaffsInfo(dbUtil, conn, poDocFromSelBatch_Data.PODocumentData.CancelStaffID);
-        drD2["CancelBy"] = cancelStaff.StaffFirstName + " " + cancelStaff.StaffLastName;
+        drHeader["CancelBy"] = cancelStaff.StaffFirstName + " " + cancelStaff.StaffLastName;
 
-        dtDocHeader.Rows.Add(drD2);
+        dtDocHeader.Rows.Add(drHeader);
         //********** dtDocHeader ******
 
 
@@ -234,30 +234,30 @@ public class Inventory_Report_CrPODocFromSelBatch : System.Web.UI.Page, System.W
                         }
                     }
 
-                    decimal tempnumberrr = 0;
+                    decimal displayAmount = 0;
 
                     if (poDocFromSelBatch_Data.MaterialInMatrixList[i].MaterialInInventoryList.Count > 0) {
 
-                        tempnumberrr = poDocFromSelBatch_Data.MaterialInMatrixList[i].MaterialInInventoryList[j].DisplayAmount;
+                        displayAmount = poDocFromSelBatch_Data.MaterialInMatrixList[i].MaterialInInventoryList[j].DisplayAmount;
                     }
                     drpodf["Head" + subIndexColums] = poDocFromSelBatch_Data.InventoryListInBatch[j].InventoryName;
-                    drpodf["DataColumn" + subIndexColums] = String.Format("{0:#,#0.##}", tempnumberrr);
+                    drpodf["DataColumn" + subIndexColums] = String.Format("{0:#,#0.##}", displayAmount);
                 }
                 // stopColumn
                 else {
                     subIndexColums = subIndexColums + 1;
 
-                    decimal tempnumberrr = 0;
+                    decimal displayAmount = 0;
 
                     if (poDocFromSelBatch_Data.MaterialInMatrixList[i].MaterialInInventoryList.Count > 0) {
 
-                        tempnumberrr = poDocFromSelBatch_Data.MaterialInMatrixList[i].MaterialInInventoryList[j].DisplayAmount;
+                        displayAmount = poDocFromSelBatch_Data.MaterialInMatrixList[i].MaterialInInventoryList[j].DisplayAmount;
                     }
 
 
 
                     drpodf["Head" + subIndexColums] = poDocFromSelBatch_Data.InventoryListInBatch[j].InventoryName;
-                    drpodf["DataColumn" + subIndexColums] = String.Format("{0:#,#0.##}", tempnumberrr);
+                    drpodf["DataColumn" + subIndexColums] = String.Format("{0:#,#0.##}", displayAmount);
                 }
             }
 
